@@ -1,0 +1,8 @@
+namespace Telvitra.DependencyServices
+{
+    public interface IAppVersionAndBuild
+    {
+        string GetVersionNumber();
+        string GetBuildNumber();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Telvitra.DependencyServices
+{
+    public interface ICheckPowerManagment
+    {
+        bool Check();
+        void Show();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telvitra.DependencyServices
+{
+    public interface ICloseApplication
+    {
+        void closeApplication();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Telvitra.DependencyServices
+{
+    public interface IInitPushNotification
+    {
+        void InitNotification(String ChannelID, String ChannelName);
+    }
+}

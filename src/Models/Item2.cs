@@ -1,0 +1,22 @@
+using System;
+
+namespace Telvitra.Models
+{
+    /// <summary>
+    /// Plain holder of one point operation.
+    /// </summary>
+    public class Item2
+    {
+
+        public long Id { get; set; }
+
+        public string Operation { get; set; }
+
+        public string Shop { get; set; }
+
+        public DateTime DateTime;
+
+        public double Points;
+
+    }
+}

@@ -1,0 +1,81 @@
+using Newtonsoft.Json;
+using System;
+using Xamarin.Forms;
+
+namespace Telvitra.Views
+{
+    public class LoginAttempt
+    {
+        public int LoginCount { get; set; }
+
+        public DateTime FirstLogin { get; set; }
+
+        static LoginAttempt instance;
+
+        public static LoginAttempt Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new LoginAttempt();
+                }
+                return instance;
+            }
+        }
+
+        public LoginAttempt Load()
+        {
+            if (Application.Current.Properties.TryGetValue("LOGINGATTEMPT", out object value) && value != null)
+            {
+                return JsonConvert.DeserializeObject<LoginAttempt>(value as string);
+            }
+            else
+            {
+                // With nothing stored, the first failure's save records this time as FirstLogin,
+                // which starts the hour window.
+                return new LoginAttempt() { FirstLogin = DateTime.Now, LoginCount = 0 };
+            }
+        }
+
+        public void Save(LoginAttempt loginAttempt)
+        {
+            if (loginAttempt != null)
+            {
+                var obj = JsonConvert.SerializeObject(loginAttempt);
+                Application.Current.Properties["LOGINGATTEMPT"] = obj;
+            }
+        }
+
+        public bool CheckLoginCount()
+        {
+            int loginAttempts = 10;
+            var loginAttempt = Load();
+            // Strictly greater, so the lock starts only from the eleventh recorded failure.
+            if (loginAttempt.LoginCount > loginAttempts)
+            {
+                if (loginAttempt.FirstLogin.AddHours(1) < DateTime.Now)
+                {
+                    loginAttempt.FirstLogin = DateTime.Now;
+                    // Halving 10 gives 5, so after an unlock six more failures push the count past
+                    // 10 and lock again, with the hour counted from this reset.
+                    loginAttempt.LoginCount = loginAttempts / 2;
+                    Save(loginAttempt);
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public void AddError()
+        {
+            var loginAttempt = Load();
+            loginAttempt.LoginCount++;
+            Save(loginAttempt);
+        }
+    }
+}
