@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CoreTransmission.Models;
 using Telvitra.ClientWebSocket;
 using Telvitra.Database;
 using Telvitra.DependencyServices;

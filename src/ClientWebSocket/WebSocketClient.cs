@@ -110,7 +110,7 @@ namespace Telvitra.ClientWebSocket
                 }
                 Array.Copy(byteArray, i* 4096, temp, 0, byteArray.Length % 4096);
 
-                await connection.SendAsync(temp, WebSocketMessageType.Binary, true, CancellationToken.None);
+                await connection.SendAsync(new ArraySegment<byte>(temp, 0, byteArray.Length % 4096), WebSocketMessageType.Binary, true, CancellationToken.None);
                 return true;
             }
             catch (Exception e)

@@ -8,10 +8,8 @@ using Telvitra.Models;
 using Telvitra.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Telvitra.Views;
-using CoreTransmission.Entities.Requests;
 using CoreTransmission.Entities.Responses;
 using CoreTransmission;
-using CoreTransmission.Entities.Implementations;
 
 namespace Telvitra.ViewModels
 {

@@ -1,7 +1,6 @@
 using System;
 using CoreTransmission.Entities.Responses;
 using Telvitra.ClientWebSocket;
-using Telvitra.Views.Components;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,7 @@
 using Telvitra.Models;
-using Telvitra.Utilities;
 using Telvitra.ViewModels;
 using System;
 using System.Linq;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

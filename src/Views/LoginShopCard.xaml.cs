@@ -8,7 +8,6 @@ using Telvitra.ClientWebSocket;
 using Telvitra.DependencyServices;
 
 using CoreTransmission.Entities;
-using CoreTransmission.Entities.Requests;
 using CoreTransmission.Entities.Responses;
 
 namespace Telvitra.Views

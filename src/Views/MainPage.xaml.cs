@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Telvitra.ViewModels;
 using Telvitra.Views;
 using System.ComponentModel;
-using Telvitra.Helpers;
 using Telvitra.Services;
 
 namespace Telvitra.Views
@@ -35,9 +34,9 @@ namespace Telvitra.Views
 
             MasterBehavior = MasterBehavior.SplitOnPortrait;
            
-            // The Detail page set in XAML is cached under Browse, so that menu entry reuses it.
+            // The Detail page set in XAML is cached under TelvitraInfo, so that menu entry reuses it.
             // The cast throws if Detail is not a NavigationPage.
-            MenuPages.Add((int)MenuItemType.Browse, (NavigationPage)Detail);
+            MenuPages.Add((int)MenuItemType.TelvitraInfo, (NavigationPage)Detail);
         }
 
         public async Task NavigateFromMenu(int id)
@@ -52,29 +51,29 @@ namespace Telvitra.Views
                     case (int)MenuItemType.Scheda:
                         SchedaPage myvar = new SchedaPage();
                         // Only the SchedaPage opened from the menu goes on UserModel.Instance; the
-                        // one under Browse does not.
+                        // one under TelvitraInfo does not.
                         UserModel.Instance.SchedaPage = myvar;
                         MenuPages.Add(id, new NavigationPage(myvar));
                         break;
                     case (int)MenuItemType.Codici:
                         MenuPages.Add(id, new NavigationPage(new CodiciPage("")));
                         break;
-                    case (int)MenuItemType.FAQ:
+                    case (int)MenuItemType.About:
                         MenuPages.Add(id, new NavigationPage(new AboutPage()));
                         break;
-                    case (int)MenuItemType.Gift:
+                    case (int)MenuItemType.Catalogo:
                         MenuPages.Add(id, new NavigationPage(new GiftCategoryPage()));
                         break;
                     case (int)MenuItemType.BuyList:
                         MenuPages.Add(id, new NavigationPage(new BuyListMainPage()));
                         break;
-                    case (int)MenuItemType.SchedePrepagate:
+                    case (int)MenuItemType.OtherCards:
                         MenuPages.Add(id, new NavigationPage(new OtherCardsMainPage()));
                         break;
                     case (int)MenuItemType.Notifiche:
                         MenuPages.Add(id, new NavigationPage(new  NotificationListPage()));
                         break;
-                    case (int)MenuItemType.Negozio:
+                    case (int)MenuItemType.Esercenti:
                         MenuPages.Add(id, new NavigationPage(new AboutPage()));
                         break;
                 }
@@ -87,7 +86,7 @@ namespace Telvitra.Views
             {
                 // Shops gets a new ShopsPage every time it is chosen, so its cached entry never
                 // survives.
-                if (id == (int)MenuItemType.Negozio)
+                if (id == (int)MenuItemType.Esercenti)
                 {
                     MenuPages[id] = null; //neccessary to avoid a complete closure of the shops page evrytime ;)
                     MenuPages[id] = new NavigationPage(new ShopsPage());

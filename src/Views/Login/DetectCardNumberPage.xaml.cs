@@ -1,7 +1,6 @@
 using System;
 using Telvitra.ClientWebSocket;
 using CoreTransmission.Entities;
-using CoreTransmission.Entities.Requests;
 using CoreTransmission.Entities.Responses;
 using Telvitra.Views.Login.Registration;
 

@@ -1,9 +1,6 @@
 using Telvitra.ClientWebSocket;
-using Telvitra.Controllers.Core;
 using CoreTransmission.Entities;
 using CoreTransmission.Entities.Responses;
-using Telvitra.Helpers;
-using Telvitra.Helpers.Enums;
 using Telvitra.ViewModels;
 using System;
 using System.Collections.Generic;

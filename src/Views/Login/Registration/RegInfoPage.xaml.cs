@@ -1,5 +1,4 @@
 using CoreTransmission.Entities;
-using Telvitra.Remote;
 using System;
 using Xamarin.Forms;
 
