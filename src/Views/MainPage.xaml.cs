@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
 using Telvitra.ViewModels;
 using Telvitra.Views;
+using Telvitra.Models;
 using System.ComponentModel;
 using Telvitra.Services;
 
