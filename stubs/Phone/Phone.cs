@@ -1,5 +1,6 @@
 // Stand-in for the phone itself: its main thread, starting and closing the app, a person's taps and typing (the commands), and the push service and camera handing in what they receive.
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,6 +103,16 @@ namespace Phone
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsInitOnly && !f.IsLiteral))
                     {
                         field.SetValue(null, null);
+                    }
+                }
+                // The app's DependencyService singletons (its data stores) are made anew, as in a new process.
+                var implementations = (IDictionary)typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                foreach (object data in implementations.Values.Cast<object>().Where(d => d != null))
+                {
+                    const BindingFlags member = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                    if ((data.GetType().GetProperty("ImplementorType", member).GetValue(data) as Type)?.Assembly == typeof(Telvitra.App).Assembly)
+                    {
+                        data.GetType().GetField("<GlobalInstance>k__BackingField", member).SetValue(data, null);
                     }
                 }
                 object push = CrossFirebasePushNotification.Current;

@@ -140,7 +140,7 @@ namespace Phone
 
     class CheckPowerManagment : ICheckPowerManagment
     {
-        public bool Check() => true;
+        public bool Check() => false;
 
         public void Show()
         {
