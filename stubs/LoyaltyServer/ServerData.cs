@@ -133,6 +133,7 @@ namespace LoyaltyServer
                         card.GoogleID = request.GoogleID;
                     else
                         Tokens[contact] = request.GoogleID;
+                    Console.WriteLine($"Token of {card?.Number.ToString() ?? contact}: {request.GoogleID}");
                     return new ResultOK();
                 case F.LoadTransactionsAndPromotion:
                     long.TryParse(parameter, out long startID);

@@ -190,8 +190,8 @@ namespace Phone
         Action Act(string verb, string rest)
         {
             Page page = VisiblePage;
-            string[] words = rest.Split(' ', 2);
-            string value = words.Length > 1 ? words[1] : "";
+            string[] words = Regex.Match(rest, @"^(\S*(?: #\d+)?) ?(.*)$", RegexOptions.Singleline).Groups.Cast<Group>().Skip(1).Select(g => g.Value).ToArray();
+            string value = words[1];
             switch (verb)
             {
                 case "tap":

@@ -230,7 +230,7 @@ namespace Phone
                 case ZXingScannerView scanner:
                     return scanner.IsScanning ? "camera scanning" : "camera off";
                 case Map map:
-                    return $"{map.Pins.Count} pins";
+                    return $"{map.Pins.Count} pins" + (map.VisibleRegion == null ? "" : $", centre {map.VisibleRegion.Center.Latitude}, {map.VisibleRegion.Center.Longitude}, {map.VisibleRegion.Radius.Kilometers} km");
                 case ListView list:
                     return $"{((ITemplatedItemsView<Cell>)list).TemplatedItems.Count} items";
                 case ItemsView items:
