@@ -227,6 +227,8 @@ namespace Phone
                     Page menu = (app.MainPage as FlyoutPage)?.Flyout ?? throw new PhoneException("the app shows no menu");
                     Element list = Display.Walk(menu).FirstOrDefault(s => s.View is ListView || s.View is ItemsView)?.View;
                     return Display.Select(menu, list, Number(rest));
+                case "scroll":
+                    return Display.Scroll(Display.Named(page, words[0]), value == "up");
                 case "back":
                     return Back;
                 case "answer":

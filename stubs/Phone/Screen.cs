@@ -119,10 +119,10 @@ namespace Phone
             }
             string name = Name(element, names);
             string text = Describe(element);
-            bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            bool tappable = Gesture(element) != null;
             if (!string.IsNullOrEmpty(text) || tappable || name != null && element is Label)
             {
-                string state = (element is VisualElement v && !v.IsEnabled ? " (disabled)" : "") + (tappable ? " (tap)" : "");
+                string state = (Disabled(element) ? " (disabled)" : "") + (tappable ? " (tap)" : "");
                 shown.Add(new Shown { View = element, Name = name, Text = text, Depth = depth, Line = $"{element.GetType().Name}{(name == null ? "" : " " + name)}: {text}{state}" });
             }
             switch (element)
@@ -280,10 +280,35 @@ namespace Phone
         {
             Shown shown = Find(page, key);
             List<Shown> rows = Walk(page).Where(s => s.Owner != null).ToList();
-            if (shown.View is VisualElement visual && !visual.IsEnabled)
+            if (Disabled(shown.View))
             {
                 return () => { };
             }
+            Action touch = Touch(shown, rows, key);
+            // A carousel shows one item at a time: the person swipes to the item they tap in.
+            for (Element element = shown.View; element != null; element = element.Parent)
+            {
+                if (rows.FirstOrDefault(r => r.View == element && r.Owner is CarouselView) is Shown slide)
+                {
+                    Action swipe = Pick(slide);
+                    return () =>
+                    {
+                        swipe();
+                        touch();
+                    };
+                }
+            }
+            return touch;
+        }
+
+        static bool Disabled(Element element) => element is VisualElement visual && !visual.IsEnabled || element is MenuItem item && !item.IsEnabled;
+
+        // A view's tap gesture, or one on a span of its text (a link in a label).
+        static TapGestureRecognizer Gesture(Element element) => (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault()
+            ?? (element as Label)?.FormattedText?.Spans.SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>().FirstOrDefault();
+
+        static Action Touch(Shown shown, List<Shown> rows, string key)
+        {
             switch (shown.View)
             {
                 case IButtonController button:
@@ -293,7 +318,7 @@ namespace Phone
             }
             for (Element element = shown.View; element != null; element = element.Parent)
             {
-                if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer gesture)
+                if (element is View view && Gesture(view) is TapGestureRecognizer gesture)
                 {
                     return () => gesture.SendTapped(view);
                 }
@@ -303,6 +328,23 @@ namespace Phone
                 }
             }
             throw new PhoneException($"\"{key}\" cannot be tapped");
+        }
+
+        // A swipe on a list: down to its end (an ItemsView then asks for more items), or "up" at its top, pulling the RefreshView around it.
+        public static Action Scroll(Element list, bool up)
+        {
+            for (Element element = list; up && element != null; element = element.Parent)
+            {
+                if (element is RefreshView refresh)
+                {
+                    return () => refresh.IsRefreshing = true;
+                }
+            }
+            if (!up && list is ItemsView items)
+            {
+                return items.SendRemainingItemsThresholdReached;
+            }
+            return () => { };
         }
 
         // Item INDEX of a list: a ListView row tap (ItemSelected and ItemTapped), a CollectionView's selection.
@@ -318,6 +360,8 @@ namespace Phone
             {
                 case ListView list:
                     return () => list.NotifyRowTapped(row.Index, (Cell)row.View);
+                case CarouselView carousel:
+                    return () => carousel.CurrentItem = carousel.ItemsSource.Cast<object>().ElementAt(row.Index);
                 case SelectableItemsView items:
                     return () => items.SelectedItem = items.ItemsSource.Cast<object>().ElementAt(row.Index);
                 default:
