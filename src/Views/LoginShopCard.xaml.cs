@@ -319,14 +319,16 @@ namespace Telvitra.Views
 
             // A leading "+39" is dropped only when more follows it; "+39" alone is left for the
             // digit filter, which turns it into "39".
-            if (entry.Text.StartsWith("+39"))
+            // Forms defers a Text set made inside this handler, so the trim works on a local copy.
+            string text = entry.Text;
+            if (text.StartsWith("+39"))
             {
-                if (entry.Text.Length > 3)
-                    entry.Text = entry.Text.Substring(3);
+                if (text.Length > 3)
+                    text = text.Substring(3);
             }
 
             string Filtered = "";
-            foreach (var c in entry.Text)
+            foreach (var c in text)
             {
                 if (c >= '0' && c <= '9')
                 {
