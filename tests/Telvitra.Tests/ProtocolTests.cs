@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using CoreTransmission;
 using CoreTransmission.Entities;
 using CoreTransmission.Entities.Responses;
@@ -31,19 +32,19 @@ namespace Telvitra.Tests
         }
 
         [Fact]
-        public void LoginChecksTheContact()
+        public async Task LoginChecksTheContact()
         {
             StartPhone();
-            var user = Assert.IsType<UserResponse>(Connect("10001", "3331234567").DoLoginAsync().Result);
+            var user = Assert.IsType<UserResponse>(await Connect("10001", "3331234567").DoLoginAsync());
             Assert.Equal("TLV-10001-583920", user.QRStringNumber);
 
-            var refused = Assert.IsType<LoginResponse>(Connect("10001", "3330000000").DoLoginAsync().Result);
+            var refused = Assert.IsType<LoginResponse>(await Connect("10001", "3330000000").DoLoginAsync());
             Assert.False(refused.Result);
             Assert.False(string.IsNullOrEmpty(refused.ErrorReason));
         }
 
         [Fact]
-        public void OperationsLoadAboveTheLastStoredOneAndAPromoCodeCountsOnce()
+        public async Task OperationsLoadAboveTheLastStoredOneAndAPromoCodeCountsOnce()
         {
             StartPhone();
             var user = new DBUser { SchedaNumber = "10001", Cellulare = "3331234567" };
@@ -52,33 +53,33 @@ namespace Telvitra.Tests
                 db.SaveTransactions(ServerData.FindCard("10001").Operations.Where(o => o.ID == 1020).ToList());
 
             Thread.Sleep(450);
-            UpdateDataThread.Instance.UpdateTransactions().Wait();
+            await UpdateDataThread.Instance.UpdateTransactions();
             Assert.Equal(new long[] { 1020, 1021, 1022, 1023, 1024, 1025 }, UpdateDataThread.Instance.Transactions.Select(t => t.ID).OrderBy(id => id));
 
             double points = ServerData.FindCard("10001").Points;
             Thread.Sleep(450);
-            Assert.True(UpdateDataThread.Instance.SendPromoCode("PROMO-2026A-BONUS-00050").Result.Result);
+            Assert.True((await UpdateDataThread.Instance.SendPromoCode("PROMO-2026A-BONUS-00050")).Result);
             Thread.Sleep(450);
-            Assert.False(UpdateDataThread.Instance.SendPromoCode("PROMO-2026A-BONUS-00050").Result.Result);
+            Assert.False((await UpdateDataThread.Instance.SendPromoCode("PROMO-2026A-BONUS-00050")).Result);
             Assert.Equal(points + 50, ServerData.FindCard("10001").Points);
 
             Thread.Sleep(450);
-            UpdateDataThread.Instance.UpdateTransactions().Wait();
+            await UpdateDataThread.Instance.UpdateTransactions();
             Assert.Equal(7, UpdateDataThread.Instance.Transactions.Count);
         }
 
         [Fact]
-        public void SignUpThenFinalizeWithTheSentCodeGivesACard()
+        public async Task SignUpThenFinalizeWithTheSentCodeGivesACard()
         {
             StartPhone();
             var request = new NewUserRequest { Nickname = "Luca", Year = 1990, Sex = 1, Promotions = 1, City = "Roma", Province = "RM", Cellulare = "3391231234" };
-            Assert.True(Connect("0", "3391231234").RegistrationRequest(request).Result.Result);
+            Assert.True((await Connect("0", "3391231234").RegistrationRequest(request)).Result);
 
             request.ActivactionCode = "0";
-            Assert.False(Connect("0", "3391231234").FinalizeRegistrationRequest(request).Result.Result);
+            Assert.False((await Connect("0", "3391231234").FinalizeRegistrationRequest(request)).Result);
 
             request.ActivactionCode = ServerData.Codes["3391231234"];
-            var card = Connect("0", "3391231234").FinalizeRegistrationRequest(request).Result;
+            var card = await Connect("0", "3391231234").FinalizeRegistrationRequest(request);
             Assert.True(card.Result);
             Assert.Equal(ServerData.FindCard(card.CardNumber.ToString()).QR, card.Message);
         }
