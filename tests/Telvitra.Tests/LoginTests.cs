@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Telvitra.ClientWebSocket;
 using Telvitra.Views;
 using Xunit;
@@ -131,30 +130,19 @@ namespace Telvitra.Tests
             StartPhone();
             Do("tap bHelp");
             Do("tap bHelp");
-            TextWriter stdout = Console.Out;
-            var mail = new StringWriter();
-            Console.SetOut(mail);
-            try
-            {
-                Assert.Contains("Indica il tuo numero di scheda", Do("tap Invia Email"));
-                Do("answer yes");
-                Do("type cardNumber 10001");
-                Assert.Contains("Indica il tuo numero di cellulare o email", Do("tap Invia Email"));
-                Do("answer yes");
-                Do("type phone 3331234567");
-                Assert.Contains("Descrivi il problema", Do("tap Invia Email"));
-                Do("answer yes");
-                Do("type Description Non vedo i punti");
-                Assert.Contains("Stai inviando un messaggio", Do("tap Invia Email"));
-                Assert.DoesNotContain("Email:", mail.ToString());
-                Do("answer yes");
-            }
-            finally
-            {
-                Console.SetOut(stdout);
-            }
-            Assert.Contains("Email: to info@helpdesk.example", mail.ToString());
-            Assert.Contains("Numero della scheda: 10001\n\nCellulare o email usata durante la registrazione: 3331234567\n\nProblema riscontrato:\nNon vedo i punti", mail.ToString());
+            Assert.Contains("Indica il tuo numero di scheda", Do("tap Invia Email"));
+            Do("answer yes");
+            Do("type cardNumber 10001");
+            Assert.Contains("Indica il tuo numero di cellulare o email", Do("tap Invia Email"));
+            Do("answer yes");
+            Do("type phone 3331234567");
+            Assert.Contains("Descrivi il problema", Do("tap Invia Email"));
+            Do("answer yes");
+            Do("type Description Non vedo i punti");
+            Assert.Contains("Stai inviando un messaggio", Do("tap Invia Email"));
+            string mail = Printed.By(() => Do("answer yes"));
+            Assert.Contains("Email: to info@helpdesk.example", mail);
+            Assert.Contains("Numero della scheda: 10001\n\nCellulare o email usata durante la registrazione: 3331234567\n\nProblema riscontrato:\nNon vedo i punti", mail);
         }
     }
 }
