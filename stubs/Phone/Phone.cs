@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -227,6 +228,12 @@ namespace Phone
                     Page menu = (app.MainPage as FlyoutPage)?.Flyout ?? throw new PhoneException("the app shows no menu");
                     Element list = Display.Walk(menu).FirstOrDefault(s => s.View is ListView || s.View is ItemsView)?.View;
                     return Display.Select(menu, list, Number(rest));
+                case "pinch":
+                    if (Display.Pinch(Display.Named(page, words[0]), double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double scale) ? scale : throw new PhoneException($"\"{value}\" is not a number")) is Action pinch)
+                    {
+                        return pinch;
+                    }
+                    break;
                 case "scroll":
                     return Display.Scroll(Display.Named(page, words[0]), value == "up");
                 case "back":

@@ -5,7 +5,7 @@ namespace Phone
 {
     static class Program
     {
-        const string Help = "commands: show | tap NAME|TEXT | type NAME TEXT | toggle NAME | pick NAME INDEX | select NAME INDEX | scroll NAME [up] | menu INDEX | back | answer yes|no"
+        const string Help = "commands: show | tap NAME|TEXT | type NAME TEXT | toggle NAME | pick NAME INDEX | select NAME INDEX | scroll NAME [up] | pinch NAME SCALE | menu INDEX | back | answer yes|no"
             + " | scan TEXT | push key=value ... | token TEXT | quit";
 
         static void Main()

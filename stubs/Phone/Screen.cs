@@ -1,6 +1,7 @@
 // Stand-in for the phone's Xamarin.Forms renderer: what the visible page shows, as lines of text (with each view's x:Name), and where a tap lands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -122,7 +123,7 @@ namespace Phone
             bool tappable = Gesture(element) != null;
             if (!string.IsNullOrEmpty(text) || tappable || name != null && element is Label)
             {
-                string state = (Disabled(element) ? " (disabled)" : "") + (tappable ? " (tap)" : "");
+                string state = (element is VisualElement { Scale: not 1 } zoomed ? $" (x{zoomed.Scale.ToString(CultureInfo.InvariantCulture)})" : "") + (Disabled(element) ? " (disabled)" : "") + (tappable ? " (tap)" : "");
                 shown.Add(new Shown { View = element, Name = name, Text = text, Depth = depth, Line = $"{element.GetType().Name}{(name == null ? "" : " " + name)}: {text}{state}" });
             }
             switch (element)
@@ -345,6 +346,24 @@ namespace Phone
                 return items.SendRemainingItemsThresholdReached;
             }
             return () => { };
+        }
+
+        // A pinch as the platform's handler sends it to the nearest recognizer from the view up: started at the view's centre, one update with scale, ended.
+        public static Action Pinch(Element element, double scale)
+        {
+            for (; element != null; element = element.Parent)
+            {
+                if (element is View view && view.GestureRecognizers.OfType<PinchGestureRecognizer>().FirstOrDefault() is IPinchGestureController pinch)
+                {
+                    return () =>
+                    {
+                        pinch.SendPinchStarted(view, new Point(0.5, 0.5));
+                        pinch.SendPinch(view, scale, new Point(0.5, 0.5));
+                        pinch.SendPinchEnded(view);
+                    };
+                }
+            }
+            return null;
         }
 
         // Item INDEX of a list: a ListView row tap (ItemSelected and ItemTapped), a CollectionView's selection.

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using Telvitra.Views;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Telvitra.Tests
@@ -43,12 +41,9 @@ namespace Telvitra.Tests
             Assert.Contains("opens https://www.loyaltyapp.example/promo/primavera", Printed("tap PromoInfo"));
 
             Assert.Contains("Image: https://www.loyaltyapp.example/img/promo1_b.jpg", Do("tap Image #1"));
-            var zoom = (PinchToZoomContainer)((ContentPage)phone.VisiblePage).Content;
-            var pinch = (IPinchGestureController)zoom.GestureRecognizers[0];
-            pinch.SendPinchStarted(zoom, new Point(0.5, 0.5));
-            pinch.SendPinch(zoom, 2, new Point(0.5, 0.5));
-            pinch.SendPinchEnded(zoom);
-            Assert.Equal(2, zoom.Content.Scale);
+            Assert.Contains("Image: https://www.loyaltyapp.example/img/promo1_b.jpg (x2)", Do("pinch Image 2"));
+            Assert.Contains("Image: https://www.loyaltyapp.example/img/promo1_b.jpg (x4)", Do("pinch Image 3"));
+            Assert.DoesNotContain("(x", Do("pinch Image 0.1"));
             Do("back");
             Do("back");
 
