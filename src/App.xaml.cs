@@ -192,7 +192,7 @@ namespace Telvitra
 						// below.
 						if (dOut > 0)
 						{
-							SqlLiteCtrl db = new SqlLiteCtrl();
+							using SqlLiteCtrl db = new SqlLiteCtrl();
 							DBUser user = db.GetUserInfo();
 							user.TotPoint = dOut;
 							long lLastUpdate = 0;
@@ -239,6 +239,7 @@ namespace Telvitra
 				ArrivedNotification an = new ArrivedNotification() { Action = ArrivedNotification.ActionType.Received, Message = p.Data };
 				FirebaseMngr.SetArrivedNotification(an);
 				HandleNotification(an);
+				FirebaseMngr.ClearArrivedNotification();
 			};
 
 			CrossFirebasePushNotification.Current.OnNotificationOpened += (s, p) =>

@@ -134,7 +134,7 @@ namespace Telvitra.ClientWebSocket
             if (ccl > 4)
                 messageRequest.CardNumber = connectionInfo.CardNumber;
             else
-                messageRequest.CardNumber = connectionInfo.CardNumber.PadRight(4 - ccl);
+                messageRequest.CardNumber = connectionInfo.CardNumber.PadRight(4);
             messageRequest.PhoneNumber = connectionInfo.PhoneNumber;
             try
             {

@@ -115,7 +115,7 @@ namespace Telvitra.ClientWebSocket
                         Content = result.Message + "\nL'applicazione verra' chiusa."
                     };
 
-                    SqlLiteCtrl dBCtr = new SqlLiteCtrl();
+                    using SqlLiteCtrl dBCtr = new SqlLiteCtrl();
                     dBCtr.DeleteAllDBTables(false);
                     MainThread.BeginInvokeOnMainThread(() =>
                     {

@@ -68,6 +68,9 @@ namespace Telvitra.ClientWebSocket
 
         protected override bool OpenConnection()
         {
+            // The reply comes on the connection the request went out on.
+            if (client != null && client.Connected)
+                return true;
             // Create a TCP/IP client socket.
             // machineName is the host running the server application.
             client = new TcpClient(ServerIP, ServerPort);
@@ -132,7 +135,7 @@ namespace Telvitra.ClientWebSocket
                 messageData.Append(chars);
                 // Check for EOF or an empty message.
             } while (messageData.ToString().IndexOf(EOF) == -1 && bytes != 0);
-            return messageData.ToString().ToObjectResult();
+            return messageData.ToString().Split(EOF)[0].ToObjectResult();
         }
 
         protected override void CloseConnection()

@@ -79,6 +79,9 @@ namespace Telvitra.ClientWebSocket
         protected override bool OpenConnection()
         {
             var ret = false;
+            // The reply comes on the connection the request went out on.
+            if (client != null && client.Connected)
+                return true;
             try
             {
                 client = new TcpClient(ServerIP, ServerPort);
@@ -111,7 +114,8 @@ namespace Telvitra.ClientWebSocket
             try
             {
                 streamWriter.Write(json);
-                cryptWriteStream.Flush();
+                streamWriter.Flush();
+                cryptWriteStream.FlushFinalBlock();
                 return true;
             }
             catch (Exception)

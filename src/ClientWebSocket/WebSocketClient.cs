@@ -66,8 +66,7 @@ namespace Telvitra.ClientWebSocket
             }
             try
             {
-                connection.ConnectAsync(url, CancellationToken.None).Wait(3000);
-                Connected = true;
+                Connected = connection.ConnectAsync(url, CancellationToken.None).Wait(3000);
             }
             catch (Exception e)
             {

@@ -97,10 +97,7 @@ namespace Telvitra.Database
         {
             if (other == null) return 1;
 
-            if (other.DateTime > DateTime)
-                return 1;
-            else
-                return -1;
+            return other.DateTime.CompareTo(DateTime);
         }
     }
 
@@ -279,10 +276,7 @@ namespace Telvitra.Database
         {
             if (other == null) return 1;
 
-            if (GiftPoints <= other.GiftPoints)
-                return 0;
-            else
-                return 1;
+            return GiftPoints.CompareTo(other.GiftPoints);
         }
     }
 
@@ -351,10 +345,7 @@ namespace Telvitra.Database
         public int CompareTo(DBGiftRequest other)
         {
             if (other == null) return 1;
-            if (other.DateRequest > DateRequest)
-                return 1;
-            else
-                return -1;
+            return other.DateRequest.CompareTo(DateRequest);
         }
     }
 

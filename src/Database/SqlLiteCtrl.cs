@@ -61,6 +61,9 @@ namespace Telvitra.Database
             dbConnection.DeleteAll<DBBuyListItem>();
 
             dbConnection.CreateTable<DBUser>();
+            // With no user stored there is nothing to keep.
+            if (olduser == null)
+                return;
             if (MaintainUserInfo)
                 SaveUserInfo(olduser);
             else

@@ -18,10 +18,7 @@ namespace Telvitra.Models
 
         public string FirstLine => $"{Request.Name ?? ""}";
 
-        /// <summary>
-        /// hh is the 12-hour clock with no AM/PM, so 14:30 shows as 02:30.
-        /// </summary>
-        public string SecondLine => $"{Request.DateRequest:dd/MM/yyyy hh:mm}";
+        public string SecondLine => $"{Request.DateRequest:dd/MM/yyyy HH:mm}";
 
         /// <summary>
         /// Only the exact string "SI" counts as processed.

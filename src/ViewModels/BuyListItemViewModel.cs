@@ -26,6 +26,8 @@ namespace Telvitra.ViewModels
         public BuyListItemDataStore DataStore = new BuyListItemDataStore();
 
         private int maxIDItems;
+        // Set when the last load failed: the rows shown are not the stored ones.
+        private bool loadFailed;
 
         public void AddNewItem()
         {
@@ -87,6 +89,7 @@ namespace Telvitra.ViewModels
         {
             BuyItems.Clear();
             DataStore.DeleteAll();
+            loadFailed = false;
 
             ExecuteSaveBuyListsComamnd();
             await ExecuteLoadBuyListsCommand();
@@ -98,7 +101,7 @@ namespace Telvitra.ViewModels
         /// </summary>
         void ExecuteSaveBuyListsComamnd()
         {
-            if (IsBusy)
+            if (IsBusy || loadFailed)
                 return;
 
             IsBusy = true;
@@ -135,6 +138,7 @@ namespace Telvitra.ViewModels
 
             try
             {
+                loadFailed = false;
                 BuyItems.Clear();
                 var items = await DataStore.GetItemsAsync(IDList);
                 foreach (var item in items)
@@ -147,7 +151,7 @@ namespace Telvitra.ViewModels
                     catch (Exception) { }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { loadFailed = true; }
             finally
             {
                 IsBusy = false;

@@ -104,6 +104,7 @@ namespace Telvitra.ViewModels
             }
             catch (Exception )
             {
+                Title = "Errore di caricamento";
             }
             finally
             {

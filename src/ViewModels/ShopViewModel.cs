@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading.Tasks;
 using Telvitra.Models;
 using Telvitra.Services;
@@ -32,7 +33,8 @@ namespace Telvitra.ViewModels
         }
 
         /// <summary>
-        /// Called as list cells appear; when the last cell shows, the current filter is reapplied.
+        /// Called as list cells appear; when the last cell shows, the next shops of the current
+        /// filter are added after those shown.
         /// </summary>
         public async void ExecuteAppearing(ItemVisibilityEventArgs e)
         {
@@ -42,7 +44,8 @@ namespace Telvitra.ViewModels
 
             // Items are compared by ToString, which for ShopView is the shop ID.
             if (e.Item.ToString() == Items[Items.Count - 1].ToString())
-                FilterElements(filter);
+                foreach (var p in loaded.FindAll(i => i.Shop.City.ToLower().IndexOf(filter) >= 0).Skip(Items.Count).Take(MaxReadElements))
+                    Items.Add(p);
         }
 
         /// <summary>
@@ -105,6 +108,7 @@ namespace Telvitra.ViewModels
             catch (Exception e)
             {
                 Debug.WriteLine($"Error exec getitemasync {e.ToString()}");
+                Title = "Errore di caricamento";
             }
             finally
             {

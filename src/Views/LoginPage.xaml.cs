@@ -37,7 +37,7 @@ namespace Telvitra.Views
         {
             bool canLogin = LoginAttempt.Instance.CheckLoginCount();
             bNewUser.IsEnabled = canLogin;
-            ErrorMessage.IsVisible = !canLogin;
+            ErrorMessage.IsVisible = !canLogin || String.IsNullOrEmpty(token);
             if (!canLogin)
             {
                 ErrorMessage.Text = "Hai effettuato troppi tentativi. Riprova fra un'ora";

@@ -265,6 +265,21 @@ namespace Telvitra.Views
 
         private void bAccedi_Clicked(object sender, EventArgs e)
         {
+            // With no notification token the button reads "Chiudi" and closes the application.
+            if (string.IsNullOrEmpty(token))
+            {
+                DependencyService.Get<ICloseApplication>()?.closeApplication();
+                return;
+            }
+
+            // Failed logins on this page count towards the same hourly limit as the login page.
+            if (!LoginAttempt.Instance.CheckLoginCount())
+            {
+                ErrorMessage.IsVisible = true;
+                ErrorMessage.Text = "Hai effettuato troppi tentativi. Riprova fra un'ora";
+                return;
+            }
+
             // The card number must parse as a long before any server call, so text the digit
             // filter let through but that overflows a long is rejected here.
             if (!long.TryParse(Scheda.Text, out long temp))

@@ -15,13 +15,11 @@ namespace Telvitra.Views
         {
             InitializeComponent();
             BindingContext = this.viewModel = viewModel;
+            promotionView = viewModel.Item as PromotionView;
 
             LoadBitmapCollection();
         }
 
-        /// <summary>
-        /// Only this constructor sets promotionView, which the picture loop reads.
-        /// </summary>
         public PromoDetailPage(PromotionView viewModel)
         {
             InitializeComponent();

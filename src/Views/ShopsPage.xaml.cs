@@ -67,8 +67,9 @@ namespace Telvitra.Views
             }
             
             IEnumerable<ShopView> pins = await viewModel.DataStore.GetItemsAsync(true);
-            // A null result from the store leaves the map without pins.
-            if (pins == null)
+            // A null result from the store, a map that failed to load meanwhile or a map left for
+            // the list gets no pins.
+            if (pins == null || !mapLoaded || map == null)
             {
                 return;
             }

@@ -58,6 +58,7 @@ namespace Telvitra.Tests
         [Fact]
         public void GiftCatalogueShowsOnlyTheGiftsOfTheCategoryAndTheirDetails()
         {
+            ServerData.Gifts[1].GiftPoints = 150;
             LogIn();
             Assert.Contains("ItemsListView: 3 items", Do("menu 2"));
             string screen = Do("select ItemsListView 1");
@@ -75,6 +76,13 @@ namespace Telvitra.Tests
             screen = Do("select ItemsListView 2");
             Assert.Contains("ItemsListView: 1 items", screen);
             Assert.Contains("Buono spesa 10 euro", screen);
+
+            // Every other refresh reads the stored copy: categories by name, gifts by points.
+            Do("back");
+            Do("tap Refresh");
+            screen = Do("select ItemsListView 1");
+            Assert.Contains("=== GiftListPage: Casa", screen);
+            Assert.True(screen.IndexOf("150 punti") < screen.IndexOf("200 punti"));
         }
 
         [Fact]

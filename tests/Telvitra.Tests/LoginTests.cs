@@ -109,6 +109,8 @@ namespace Telvitra.Tests
             Do("type Cellulare 3339999999");
             Do("tap bAccedi");
             Do("answer yes");
+            Do("type Cellulare 3331234567");
+            Assert.Contains("troppi tentativi", Do("tap bAccedi"));
             Do("back");
             string screen = Do("tap vVirtualLogin");
             Assert.Contains("=== LoginPage", screen);

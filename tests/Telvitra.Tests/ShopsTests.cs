@@ -44,8 +44,14 @@ namespace Telvitra.Tests
         public void CityFilterNarrowsTheList()
         {
             LogIn();
-            OpenMap();
-            Assert.Contains("ItemsListView: 4 items", Do("tap Lista"));
+            // The list is opened while the server still holds back the map's shops.
+            lock (ServerData)
+            {
+                OpenMap();
+                Do("tap Lista");
+            }
+            Assert.Contains("ItemsListView: 4 items", Do("show"));
+            Assert.Empty(phone.Errors);
             Do("type CitySearch  MIL ");
             string screen = Do("tap Cerca");
             Assert.Contains("ItemsListView: 2 items", screen);

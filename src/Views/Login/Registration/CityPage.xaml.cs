@@ -69,9 +69,7 @@ namespace Telvitra.Views.Login.Registration
 
         void HandleSelected(City item)
         {
-            // Lookup is by name only, so when two towns share a name the first one's province is
-            // stored.
-            var city = viewModel.Cities.Find(x => x.Name.Equals(item.Name));
+            var city = viewModel.Cities.Find(x => x.Name.Equals(item.Name) && x.Province == item.Province);
             if(city != null)
             {
                 CityInfo.Text = city.Name + " ("+city.Province+")";

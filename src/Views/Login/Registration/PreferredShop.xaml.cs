@@ -59,9 +59,7 @@ namespace Telvitra.Views.Login.Registration
 
         private void HandleSelected(ShopInfo item)
         {
-            // Matches by description rather than by the item itself, so two shops with the same
-            // description resolve to the first one in the list.
-            var found = viewModel.Shops.Find(x => x.Description.Equals(item.Description));
+            var found = viewModel.Shops.Find(x => x.ID == item.ID);
 
             if (found != null)
             {
@@ -116,6 +114,9 @@ namespace Telvitra.Views.Login.Registration
         private void searchResults_ItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
             var item = args.SelectedItem as ShopInfo;
+            // ItemSelected also fires with null when the selection is cleared.
+            if (item == null)
+                return;
 
             HandleSelected(item);
        

@@ -74,8 +74,8 @@ namespace Telvitra.Views.Login.Registration
                     return;
                 }
 
-                Contatto = Cellulare.Text; ;
-                UserRequest.Cellulare = Cellulare.Text;
+                Contatto = Cellulare.Text.Trim();
+                UserRequest.Cellulare = Contatto;
                 UserRequest.LoginWithEmail = 0;
             }
             else
@@ -191,8 +191,7 @@ namespace Telvitra.Views.Login.Registration
                 return;
             }
 
-            // The trimmed value is used only for the checks; the untrimmed entry text is what gets
-            // submitted.
+            // The checks, like the request, take the number without the spaces a keyboard adds.
             var Contatto = Cellulare.Text.Trim();
 
             if (IsDigitsOnly(Contatto) == false)
