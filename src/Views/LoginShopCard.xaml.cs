@@ -141,14 +141,6 @@ namespace Telvitra.Views
 
         private async void Login(string CardNumber, string IDAccess)
         {
-            // With no notification token the login button closes the application instead of
-            // signing in, matching the "Chiudi" label set in the constructor.
-            if( string.IsNullOrEmpty(token) )
-            {
-                DependencyService.Get<ICloseApplication>()?.closeApplication();
-                return;
-            }
-            
             ErrorMessage.IsVisible = false;
             if (string.IsNullOrEmpty(CardNumber) == true)
             {
@@ -265,8 +257,9 @@ namespace Telvitra.Views
 
         private void bAccedi_Clicked(object sender, EventArgs e)
         {
-            // With no notification token the button reads "Chiudi" and closes the application.
-            if (string.IsNullOrEmpty(token))
+            // With no notification token the login button closes the application instead of
+            // signing in, matching the "Chiudi" label set in the constructor.
+            if( string.IsNullOrEmpty(token) )
             {
                 DependencyService.Get<ICloseApplication>()?.closeApplication();
                 return;
