@@ -5,7 +5,7 @@ namespace Telvitra.Models
     /// <summary>
     /// Plain holder of one point operation.
     /// </summary>
-    public class Item2
+    public class PointOperation
     {
 
         public long Id { get; set; }
