@@ -176,7 +176,7 @@ namespace Telvitra
 					WasOpen = false,
 					ReceivedDate = DateTime.Now
 				};
-				UpdateDataThread.Instance.SaveNotifification(not);
+				UpdateDataThread.Instance.SaveNotification(not);
 
 				// A fixed '.' separator makes parsing independent of device culture, e.g. "1250.5"
 				// gives 1250.5.

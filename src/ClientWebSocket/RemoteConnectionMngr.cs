@@ -187,7 +187,7 @@ namespace Telvitra.ClientWebSocket
             return await SendReceiveMessage(ret) as PromotionResponse;
         }
 
-        public async Task<IMessageObject> SeGDRP(string smsCode)
+        public async Task<IMessageObject> SetGDPR(string smsCode)
         {
             var ret = new MessageRequest
             {
@@ -199,7 +199,7 @@ namespace Telvitra.ClientWebSocket
             return await SendReceiveMessage(ret);
         }
 
-        public async Task<IMessageObject> GetNewActivactionSMS()
+        public async Task<IMessageObject> GetNewActivationSMS()
         {
             var ret = new MessageRequest
             {

@@ -102,12 +102,12 @@ namespace Telvitra.ClientWebSocket
         {
             // Encode the message into a byte array.
             // Signal the end of the message using the EOF tag.
-            byte[] messsage = Encoding.UTF8.GetBytes(json + EOF);
+            byte[] message = Encoding.UTF8.GetBytes(json + EOF);
 
             // Send the message to the server. 
             try
             {
-                await sslStream.WriteAsync(messsage);
+                await sslStream.WriteAsync(message);
                 sslStream.Flush();
                 return true;
             }

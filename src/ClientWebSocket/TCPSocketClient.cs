@@ -48,7 +48,7 @@ namespace Telvitra.ClientWebSocket
         /// </summary>
         StreamWriter streamWriter = null;
 
-        //KEY PRIVATE -- RIJNDEAL ALGORITHM
+        //KEY PRIVATE -- RIJNDAEL ALGORITHM
         byte[] key = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
                                   0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 

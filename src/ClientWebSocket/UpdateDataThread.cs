@@ -231,7 +231,7 @@ namespace Telvitra.ClientWebSocket
             notifications.AddRange(dbConnection.GetNotification());
             return notifications;
         }
-        public void SaveNotifification(DBPushNotification pushNotification)
+        public void SaveNotification(DBPushNotification pushNotification)
         {
             dbConnection.SaveNotification(pushNotification);
         }

@@ -275,12 +275,12 @@ namespace Telvitra.Database
             {
                 var shopInfo = shop.ToShopInfo();
                 var shoptablets = tablets.FindAll(e => e.IDShop == shopInfo.ID);
-                List<Tablet> tabelts = new List<Tablet>();
+                List<Tablet> tabletList = new List<Tablet>();
                 foreach (var tablet in shoptablets)
                 {
-                    tabelts.Add(tablet.ToTablet());
+                    tabletList.Add(tablet.ToTablet());
                 }
-                shopInfo.Tablets = tabelts.ToArray();
+                shopInfo.Tablets = tabletList.ToArray();
                 shopResponse.List.Add(shopInfo);
             }
         }

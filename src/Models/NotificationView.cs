@@ -46,7 +46,7 @@ namespace Telvitra.Models
             if (Notification != null)
             {
                 Notification.WasOpen = true;
-                UpdateDataThread.Instance.SaveNotifification(Notification);
+                UpdateDataThread.Instance.SaveNotification(Notification);
             }
         }
 

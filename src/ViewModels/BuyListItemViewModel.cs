@@ -49,8 +49,8 @@ namespace Telvitra.ViewModels
             BuyItems = new ObservableCollection<Models.BuyListItem>();
             this.IDList = IDList;
 
-            LoadListItemsCommand = new Command(async () => await ExecuteLoadBuyListsCommand());
-            SaveListItemsCommand = new Command(() => ExecuteSaveBuyListsComamnd());
+            LoadListItemsCommand = new Command(async () => await ExecuteLoadListItemsCommand());
+            SaveListItemsCommand = new Command(() => ExecuteSaveListItemsCommand());
             DeleteItemCommand = new Command(async (object id) => await ExecuteDeleteItemCommand(id));
         }
 
@@ -91,15 +91,15 @@ namespace Telvitra.ViewModels
             DataStore.DeleteAll();
             loadFailed = false;
 
-            ExecuteSaveBuyListsComamnd();
-            await ExecuteLoadBuyListsCommand();
+            ExecuteSaveListItemsCommand();
+            await ExecuteLoadListItemsCommand();
         }
 
         /// <summary>
         /// Shares IsBusy with loading, so a save requested while a load is running is skipped, not
         /// queued.
         /// </summary>
-        void ExecuteSaveBuyListsComamnd()
+        void ExecuteSaveListItemsCommand()
         {
             if (IsBusy || loadFailed)
                 return;
@@ -129,7 +129,7 @@ namespace Telvitra.ViewModels
             }
         }
 
-        async Task ExecuteLoadBuyListsCommand()
+        async Task ExecuteLoadListItemsCommand()
         {
             if (IsBusy)
                 return;

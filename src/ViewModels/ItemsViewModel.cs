@@ -44,24 +44,24 @@ namespace Telvitra.ViewModels
             Title = "Operazioni";
             NoItemsAvailableString = "Nessuna transazione eseguita";
             LoadItemsCommand = new Command(async () => await ExecuteLoadItemsCommand());
-            LoadMoreTransactions = new Command(LoadMoreTransactionsAsync);
+            LoadMoreTransactions = new Command(ExecuteLoadMoreTransactionsCommand);
         }
 
         /// <summary>
-        /// Synchronous despite its name; it appends the next slice from the cached Transactions,
+        /// Appends the next slice from the cached Transactions,
         /// e.g. with index 20 and 45 cached it adds rows 20 to 39.
         /// </summary>
-        private void LoadMoreTransactionsAsync()
+        private void ExecuteLoadMoreTransactionsCommand()
         {
             if (IsUpdating == true)
                 return;
 
             IsUpdating = true;
-            var AddRangeCollection = Transactions.Skip(currentTransactionIndex).Take(MaxReadElements).ToList();
-            TransactionsToDisplay.AddRange(AddRangeCollection, NotifyCollectionChangedAction.Add);
+            var nextSlice = Transactions.Skip(currentTransactionIndex).Take(MaxReadElements).ToList();
+            TransactionsToDisplay.AddRange(nextSlice, NotifyCollectionChangedAction.Add);
             // Advances by the number actually added, so at the end of the list repeated calls add
             // nothing.
-            currentTransactionIndex += AddRangeCollection.Count;
+            currentTransactionIndex += nextSlice.Count;
 
             IsUpdating = false;
         }

@@ -13,7 +13,7 @@ namespace Telvitra.Views
         {
             InitializeComponent();
             VersionNumber.Text = DependencyService.Get<IAppVersionAndBuild>().GetVersionNumber();
-            BuildNamber.Text = DependencyService.Get<IAppVersionAndBuild>().GetBuildNumber();
+            BuildNumber.Text = DependencyService.Get<IAppVersionAndBuild>().GetBuildNumber();
             if (Device.RuntimePlatform == "iOS") 
             {
                 OSVersion.Text = "(iOS)";

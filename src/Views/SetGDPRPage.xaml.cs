@@ -56,7 +56,7 @@ namespace Telvitra.Views
             
             using (var connection = new RemoteConnectionMngr(connectionInfo))
             {
-                var ret = await connection.SeGDRP(CodiceRicevuto.Text);
+                var ret = await connection.SetGDPR(CodiceRicevuto.Text);
                 // A null reply means no usable answer came back; ShowConnectionError then tells a
                 // server outage from a missing internet connection.
                 if (ret != null)
@@ -128,7 +128,7 @@ namespace Telvitra.Views
             }
             using (var connection = new RemoteConnectionMngr(connectionInfo))
             {
-                var ret = await connection.GetNewActivactionSMS();
+                var ret = await connection.GetNewActivationSMS();
                 if (ret != null)
                 {
                     ErrorMessage.IsVisible = true;
