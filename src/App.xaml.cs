@@ -122,7 +122,7 @@ namespace Telvitra
 
 		private Database.DBPushNotification HandleNotification(ArrivedNotification notification)
 		{
-			Database.DBPushNotification not = null;
+			Database.DBPushNotification pushNotification = null;
 			String sBody = "";
 			String sTitle = "";
 			String sImagePath = "";
@@ -132,13 +132,9 @@ namespace Telvitra
 				sBody = notification.Message["body"].ToString();
 			if (notification.Message.ContainsKey("title"))
 				sTitle = notification.Message["title"].ToString();
-			if (notification.Message.ContainsKey("reload"))
-			{
-				string s = notification.Message["reload"]?.ToString();
-			}
 			if (notification.Message.ContainsKey("imagepath"))
 				sImagePath = notification.Message["imagepath"].ToString();
-			//add for point update
+			// point update
 			String sLastID = "";
 			String sTotPoint = "";
 			String sLastUpdate = "";
@@ -149,7 +145,7 @@ namespace Telvitra
 			if (notification.Message.ContainsKey("last_update"))
 				sLastUpdate = notification.Message["last_update"].ToString();
 
-			//add for open promo page
+			// promotion or promo code to open
 			if (notification.Message.ContainsKey("promo_id"))
 				sPromoID = notification.Message["promo_id"].ToString();
 			if (notification.Message.ContainsKey("promo_code"))
@@ -165,7 +161,7 @@ namespace Telvitra
 				if (!long.TryParse(sLastID, out id))
 					id = 1;
 
-				not = new Database.DBPushNotification()
+				pushNotification = new Database.DBPushNotification()
 				{
 					Title = sTitle,
 					Content = sBody,
@@ -176,7 +172,7 @@ namespace Telvitra
 					WasOpen = false,
 					ReceivedDate = DateTime.Now
 				};
-				UpdateDataThread.Instance.SaveNotification(not);
+				UpdateDataThread.Instance.SaveNotification(pushNotification);
 
 				// A fixed '.' separator makes parsing independent of device culture, e.g. "1250.5"
 				// gives 1250.5.
@@ -214,11 +210,11 @@ namespace Telvitra
 				}
 				MainThread.BeginInvokeOnMainThread(() =>
 				{
-					this.MainPage = new NavigationPage(new NotificationPage(new Models.NotificationView(not)));
+					this.MainPage = new NavigationPage(new NotificationPage(new Models.NotificationView(pushNotification)));
 				});
 			}
 
-			return not;
+			return pushNotification;
 		}
 
 		private void InitEvents()

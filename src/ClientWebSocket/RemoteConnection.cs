@@ -68,7 +68,7 @@ namespace Telvitra.ClientWebSocket
             {
             }
 
-            bool Connected;
+            bool found;
             try
             {
                 using (WebClient client = new WebClient())
@@ -81,11 +81,11 @@ namespace Telvitra.ClientWebSocket
                         if ((server != null) && (server.Length > 0))
                         {
                             serverIP = server[0];
-                            Connected = true;
+                            found = true;
                         }
                         else
                         {
-                            Connected = false;
+                            found = false;
                         }
 
                         int port;
@@ -100,9 +100,9 @@ namespace Telvitra.ClientWebSocket
             {
                 serverIP = "203.0.113.48";
                 serverPort = 5000;
-                Connected = false;
+                found = false;
             }
-            return Connected;
+            return found;
 
         }
 
@@ -130,8 +130,7 @@ namespace Telvitra.ClientWebSocket
             if (!OpenConnection())
                 return false;
 
-            var ccl = connectionInfo.CardNumber.Length;
-            if (ccl > 4)
+            if (connectionInfo.CardNumber.Length > 4)
                 messageRequest.CardNumber = connectionInfo.CardNumber;
             else
                 messageRequest.CardNumber = connectionInfo.CardNumber.PadRight(4);

@@ -82,7 +82,6 @@ namespace Telvitra.ClientWebSocket
             lastCall = DateTime.Now;
             messageRequest.AppType = this.PhoneType;
             messageRequest.AppVersion = AppVersion;
-            MessageObject messageObject;
             if ((await this.remoteConnection.SendReceiveMessage(messageRequest)) is not MessageObject result)
             {
                 return null;
@@ -91,46 +90,45 @@ namespace Telvitra.ClientWebSocket
             {
                 if (result.Protocol > BuildVersion)
                 {
-                    var Notification = new DBPushNotification
+                    var notification = new DBPushNotification
                     {
                         Title = "Aggiorna applicazione",
                         Content = "La tua applicazione necessita di essere aggiornata. Controlla lo store ed applica gli aggiornamenti"
                     };
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        var NotificationView = new NotificationView(Notification)
+                        var notificationView = new NotificationView(notification)
                         {
                             GoToUpdatePage = true,
                             CanClose = true
                         };
-                        Application.Current.MainPage = new NotificationPage(NotificationView);
+                        Application.Current.MainPage = new NotificationPage(notificationView);
                     });
                     return null;
                 }
                 if (result.Valid == 0)
                 {
-                    var Notification = new DBPushNotification
+                    var notification = new DBPushNotification
                     {
                         Title = "Scheda bloccata",
                         Content = result.Message + "\nL'applicazione verra' chiusa."
                     };
 
-                    using SqlLiteCtrl dBCtr = new SqlLiteCtrl();
-                    dBCtr.DeleteAllDBTables(false);
+                    using SqlLiteCtrl db = new SqlLiteCtrl();
+                    db.DeleteAllDBTables(false);
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        var NotificationView = new NotificationView(Notification)
+                        var notificationView = new NotificationView(notification)
                         {
                             CanClose = true
                         };
-                        Application.Current.MainPage = new NotificationPage(NotificationView);
+                        Application.Current.MainPage = new NotificationPage(notificationView);
                     });
                     return null;
                 }
 
-                messageObject = result;
+                return result;
             }
-            return messageObject;
         }
 
         public async Task<MessageObject> DoLoginAsync()

@@ -79,9 +79,9 @@ namespace Telvitra.ClientWebSocket
             // The server name must match the name on the server certificate.            
             try
             {
-                var cert2 = new X509Certificate(Convert.FromBase64String(string.Join("\n", certArray)));
+                var certificate = new X509Certificate(Convert.FromBase64String(string.Join("\n", certArray)));
                 var certs = new X509CertificateCollection();
-                certs.Add(cert2);
+                certs.Add(certificate);
                 sslStream.AuthenticateAsClient(ServerIP, certs, SslProtocols.Tls12, false);
             }
             catch (AuthenticationException e)

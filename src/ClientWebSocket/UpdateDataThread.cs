@@ -275,9 +275,7 @@ namespace Telvitra.ClientWebSocket
             }
             // A null reply becomes a failed result with a message, so callers never receive null
             // from this method.
-            PromotionalCodeResponse results2 = new PromotionalCodeResponse() { Result = false };
-            results2.Message = "Errore di comunicazione con il server";
-            return results2;
+            return new PromotionalCodeResponse() { Result = false, Message = "Errore di comunicazione con il server" };
         }
 
         public async Task<List<DBBuyLists>> GetBuyLists()

@@ -93,23 +93,22 @@ namespace Telvitra.ClientWebSocket
         {
             
             var crypter = new Crypter();
-            var bytes = crypter.EncryptStringToBytes_Aes(json);
+            var byteArray = crypter.EncryptStringToBytes_Aes(json);
             int i = 0;
-            byte[] byteArray = bytes.ToArray();
-            int numMessaged = byteArray.Length / 4096 + 1;
-            byte[] temp = new byte[4096];
+            int chunkCount = byteArray.Length / 4096 + 1;
+            byte[] chunk = new byte[4096];
             try
             {
-                while (i < numMessaged - 1)
+                while (i < chunkCount - 1)
                 {
-                    Array.Copy(byteArray, i * 4096, temp, 0, 4096);
+                    Array.Copy(byteArray, i * 4096, chunk, 0, 4096);
 
-                    await connection.SendAsync(temp, WebSocketMessageType.Binary, false, CancellationToken.None);
+                    await connection.SendAsync(chunk, WebSocketMessageType.Binary, false, CancellationToken.None);
                     i++;
                 }
-                Array.Copy(byteArray, i* 4096, temp, 0, byteArray.Length % 4096);
+                Array.Copy(byteArray, i* 4096, chunk, 0, byteArray.Length % 4096);
 
-                await connection.SendAsync(new ArraySegment<byte>(temp, 0, byteArray.Length % 4096), WebSocketMessageType.Binary, true, CancellationToken.None);
+                await connection.SendAsync(new ArraySegment<byte>(chunk, 0, byteArray.Length % 4096), WebSocketMessageType.Binary, true, CancellationToken.None);
                 return true;
             }
             catch (Exception e)
@@ -131,8 +130,7 @@ namespace Telvitra.ClientWebSocket
                     while (!result.EndOfMessage)
                     {
                         result = await connection.ReceiveAsync(new ArraySegment<byte>(receivedBuffer), CancellationToken.None);
-                        String awss = receivedBuffer.Take(result.Count).GetStringFromArraySegment();
-                        messageString += awss;
+                        messageString += receivedBuffer.Take(result.Count).GetStringFromArraySegment();
                     }
                     return messageString.ToObjectResult();
                 }
@@ -143,8 +141,7 @@ namespace Telvitra.ClientWebSocket
                     while (!result.EndOfMessage)
                     {
                         result = await connection.ReceiveAsync(new ArraySegment<byte>(receivedBuffer), CancellationToken.None);
-                        var a = receivedBuffer.Take(result.Count);
-                        resultingSegment.AddRange(a);
+                        resultingSegment.AddRange(receivedBuffer.Take(result.Count));
                     }
                     Crypter crypter = new Crypter();
                     string messageString = crypter.DecryptStringFromBytes_Aes(resultingSegment.ToArray());
@@ -159,7 +156,7 @@ namespace Telvitra.ClientWebSocket
         }
 
 
-        string[] ccertif = { "MIIETTCCArWgAwIBAgIRAPhyuuK+mblV8TSIUNjEHkowDQYJKoZIhvcNAQELBQAw",
+        string[] certArray = { "MIIETTCCArWgAwIBAgIRAPhyuuK+mblV8TSIUNjEHkowDQYJKoZIhvcNAQELBQAw",
                 "aTEeMBwGA1UEChMVbWtjZXJ0IGRldmVsb3BtZW50IENBMR8wHQYDVQQLDBZmaWRl",
                 "bGlhdm9pcEB0ZXN0c2VydmVyMSYwJAYDVQQDDB1ta2NlcnQgZmlkZWxpYXZvaXBA",
                 "dGVzdHNlcnZlcjAeFw0xOTA2MDEwMDAwMDBaFw0zMDA1MDkxNDQ3MjVaMEMxJzAl",

@@ -111,7 +111,7 @@ namespace Telvitra.Database
                     if (transaction.ID > maxIDTransaction)
                         maxIDTransaction = transaction.ID;
 
-                    Transaction a = new Transaction()
+                    list.Add(new Transaction()
                     {
                         ID = transaction.ID,
                         DateTime = transaction.DateTime,
@@ -121,8 +121,7 @@ namespace Telvitra.Database
                         Shop = transaction.Shop,
                         Tipo = transaction.Tipo,
                         IDType = transaction.IDType
-                    };
-                    list.Add(a);
+                    });
                 }
             }
             catch (Exception)
@@ -158,19 +157,18 @@ namespace Telvitra.Database
             try
             {
                 list.Clear();
-                foreach (var DBPromotion in table)
+                foreach (var dbPromotion in table)
                 {
-                    Promotion a = new Promotion()
+                    list.Add(new Promotion()
                     {
-                        DateFrom = DBPromotion.DateFrom,
-                        Descrizione = DBPromotion.Descrizione,
-                        DateTo = DBPromotion.DateTo,
-                        EuroSpesi = DBPromotion.EuroSpesi,
-                        ID = DBPromotion.ID,
-                        PuntiVinti = DBPromotion.PuntiVinti,
-                        Tipo = DBPromotion.Tipo
-                    };
-                    list.Add(a);
+                        DateFrom = dbPromotion.DateFrom,
+                        Descrizione = dbPromotion.Descrizione,
+                        DateTo = dbPromotion.DateTo,
+                        EuroSpesi = dbPromotion.EuroSpesi,
+                        ID = dbPromotion.ID,
+                        PuntiVinti = dbPromotion.PuntiVinti,
+                        Tipo = dbPromotion.Tipo
+                    });
                 }
             }
             catch (Exception)
@@ -370,9 +368,9 @@ namespace Telvitra.Database
                 Description = "Lista Generale"
             });
 
-            var list2 = dbConnection.Table<DBTransaction>().ToList();
+            var transactions = dbConnection.Table<DBTransaction>().ToList();
             Dictionary<long, String> shopids = new Dictionary<long, string>();
-            foreach (var item in list2)
+            foreach (var item in transactions)
             {
                 if (item.IDShop > 0)
                     shopids[item.IDShop] = item.Shop;
@@ -397,9 +395,7 @@ namespace Telvitra.Database
         public List<DBBuyListItem> GetBuyListItem(long IDList)
         {
 
-            var result=  dbConnection.Table<DBBuyListItem>().Where(x => x.IDShop == IDList).ToList();
-
-            return result;
+            return dbConnection.Table<DBBuyListItem>().Where(x => x.IDShop == IDList).ToList();
         }
 
         public void SaveBuyListItem(long IDList, List<DBBuyListItem> list)
