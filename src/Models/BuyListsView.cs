@@ -21,7 +21,7 @@ namespace Telvitra.Models
             long Id = (long)id;
             // Negative ids are ignored.
             if (Id >= 0)
-                ListMainPage?.ShowListsCommand(Id);
+                ListMainPage?.ShowList(Id);
         }
 
 

@@ -9,7 +9,7 @@ namespace Telvitra.UIControls
     {
         public MultiLineButton()
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
                 this.ContentLayout = new ButtonContentLayout(ButtonContentLayout.ImagePosition.Left, 0);
             else
                 this.ContentLayout = new ButtonContentLayout(ButtonContentLayout.ImagePosition.Top, 0);

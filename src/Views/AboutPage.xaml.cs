@@ -14,11 +14,11 @@ namespace Telvitra.Views
             InitializeComponent();
             VersionNumber.Text = DependencyService.Get<IAppVersionAndBuild>().GetVersionNumber();
             BuildNumber.Text = DependencyService.Get<IAppVersionAndBuild>().GetBuildNumber();
-            if (Device.RuntimePlatform == "iOS") 
+            if (Device.RuntimePlatform == Device.iOS) 
             {
                 OSVersion.Text = "(iOS)";
             }
-            else if(Device.RuntimePlatform == "Android") 
+            else if(Device.RuntimePlatform == Device.Android) 
             {
                 OSVersion.Text = "(Android)";
             }

@@ -28,7 +28,7 @@ namespace Telvitra.Views
 				viewModel.LoadBuyListsCommand.Execute(null);
 		}
 
-		public void ShowListsCommand(long ID)
+		public void ShowList(long ID)
 		{
 			if(ID >= 0)
 			{

@@ -46,7 +46,7 @@ namespace Telvitra.Views
 
             if(viewModel.BuyItems?.Count>0 && viewModel.BuyItems[viewModel.BuyItems.Count-1].Title!="")
             {
-                viewModel.BuyItems.Add(new BuyListItem { Completed = false,  FirstLine = "Inserisci la descrizione qui", Title = "", IDShop=IDList, ID= Guid.NewGuid().ToString() });
+                viewModel.BuyItems.Add(new BuyListItem { Completed = false,  FirstLine = Services.BuyListItemDataStore.PlaceHolder, Title = "", IDShop=IDList, ID= Guid.NewGuid().ToString() });
             }
         }
 

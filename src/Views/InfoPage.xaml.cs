@@ -56,7 +56,7 @@ namespace Telvitra.Views
             Navigation.PushAsync(new PromoPage());
         }
 
-        private void btnCodePromo_Clicked(object sender, EventArgs e)
+        private void btnBuyLists_Clicked(object sender, EventArgs e)
         {
             Navigation.PushAsync(new BuyListMainPage());
         }

@@ -42,24 +42,23 @@ namespace Telvitra.Views
         {
             if (loginAttempt != null)
             {
-                var obj = JsonConvert.SerializeObject(loginAttempt);
-                Application.Current.Properties["LOGINGATTEMPT"] = obj;
+                Application.Current.Properties["LOGINGATTEMPT"] = JsonConvert.SerializeObject(loginAttempt);
             }
         }
 
         public bool CheckLoginCount()
         {
-            int loginAttempts = 10;
+            int maxLoginAttempts = 10;
             var loginAttempt = Load();
             // Strictly greater, so the lock starts only from the eleventh recorded failure.
-            if (loginAttempt.LoginCount > loginAttempts)
+            if (loginAttempt.LoginCount > maxLoginAttempts)
             {
                 if (loginAttempt.FirstLogin.AddHours(1) < DateTime.Now)
                 {
                     loginAttempt.FirstLogin = DateTime.Now;
                     // Halving 10 gives 5, so after an unlock six more failures push the count past
                     // 10 and lock again, with the hour counted from this reset.
-                    loginAttempt.LoginCount = loginAttempts / 2;
+                    loginAttempt.LoginCount = maxLoginAttempts / 2;
                     Save(loginAttempt);
                     return true;
                 }

@@ -9,7 +9,7 @@ namespace Telvitra.Views
     public partial class LoginPage : ContentPage
     {
         String token;
-        bool ShowVirtual = true;
+        bool physicalCardShown = true;
 
         public LoginPage()
         {
@@ -47,13 +47,13 @@ namespace Telvitra.Views
 
         private void bVirtualInfo_Clicked(object sender, EventArgs e)
         {
-            ShowVirtual = !ShowVirtual;
+            physicalCardShown = !physicalCardShown;
 
-            bVirtualInfo.Text = (ShowVirtual) ? "SCHEDA VIRTUALE" : "SCHEDA FISICA";
-            PhysicCard.IsVisible = ShowVirtual;
-            VirtualFrame.IsVisible = !ShowVirtual;
-            bVirtualInfo.Style = (ShowVirtual) ? (Style)Application.Current.Resources["BlueButtonStyle"] : (Style)Application.Current.Resources["ButtonStyle"];
-            lblSeparation.Text = (ShowVirtual) ? "ALTRIMENTI CREA O ACCEDI TRAMITE" : "ALTRIMENTI REGISTRATI O ACCEDI TRAMITE";
+            bVirtualInfo.Text = (physicalCardShown) ? "SCHEDA VIRTUALE" : "SCHEDA FISICA";
+            PhysicCard.IsVisible = physicalCardShown;
+            VirtualFrame.IsVisible = !physicalCardShown;
+            bVirtualInfo.Style = (physicalCardShown) ? (Style)Application.Current.Resources["BlueButtonStyle"] : (Style)Application.Current.Resources["ButtonStyle"];
+            lblSeparation.Text = (physicalCardShown) ? "ALTRIMENTI CREA O ACCEDI TRAMITE" : "ALTRIMENTI REGISTRATI O ACCEDI TRAMITE";
         }
 
         private async void OnNewUser(object sender, EventArgs args)
@@ -61,11 +61,11 @@ namespace Telvitra.Views
             if (!CheckLoginCount())
                 return;
 
-            bool GoRegister = await DisplayAlert("Attenzione",
+            bool hasPlasticCard = await DisplayAlert("Attenzione",
                 "Se sei in possesso di una scheda rilasciata da un punto vendita questa non è la procedura corretta.",
                 "Ho la scheda di plastica", "Non ho la scheda di plastica");
 
-            if (GoRegister)
+            if (hasPlasticCard)
             {
                 ShowCameraScanner();
             }

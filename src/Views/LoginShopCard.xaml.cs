@@ -275,7 +275,7 @@ namespace Telvitra.Views
 
             // The card number must parse as a long before any server call, so text the digit
             // filter let through but that overflows a long is rejected here.
-            if (!long.TryParse(Scheda.Text, out long temp))
+            if (!long.TryParse(Scheda.Text, out _))
             {
                 DisplayAlert("Attenzione", "Numero scheda non valido", "OK");
                 return;

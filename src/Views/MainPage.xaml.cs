@@ -50,11 +50,11 @@ namespace Telvitra.Views
                 switch (id)
                 {
                     case (int)MenuItemType.Scheda:
-                        SchedaPage myvar = new SchedaPage();
+                        SchedaPage schedaPage = new SchedaPage();
                         // Only the SchedaPage opened from the menu goes on UserModel.Instance; the
                         // one under TelvitraInfo does not.
-                        UserModel.Instance.SchedaPage = myvar;
-                        MenuPages.Add(id, new NavigationPage(myvar));
+                        UserModel.Instance.SchedaPage = schedaPage;
+                        MenuPages.Add(id, new NavigationPage(schedaPage));
                         break;
                     case (int)MenuItemType.Codici:
                         MenuPages.Add(id, new NavigationPage(new CodiciPage("")));

@@ -36,21 +36,21 @@ namespace Telvitra.Views
 
             clickRec.Tapped += (s, e) =>
             {
-                Image cloneImage = (Image)s;
+                Image tappedImage = (Image)s;
 
                 // A new Image is used because a view can have only one parent, and the tapped one
                 // must stay in StackRoot.
-                Image imgSource = new Image();
-                imgSource.Source = cloneImage.Source;
+                Image zoomImage = new Image();
+                zoomImage.Source = tappedImage.Source;
 
                 // Images whose parent is marked "full" open no further page; the zoom page below
                 // carries that mark.
-                if (cloneImage.Parent.ClassId != "full")
+                if (tappedImage.Parent.ClassId != "full")
                 {
                     PinchToZoomContainer pinchContainer = new PinchToZoomContainer();
-                    pinchContainer.Content = imgSource;
-                    pinchContainer.MinimumWidthRequest = imgSource.Width * 2;
-                    pinchContainer.MinimumHeightRequest = imgSource.Height * 2;
+                    pinchContainer.Content = zoomImage;
+                    pinchContainer.MinimumWidthRequest = zoomImage.Width * 2;
+                    pinchContainer.MinimumHeightRequest = zoomImage.Height * 2;
 
                     ContentPage zoomedImgPage = new ContentPage { Content = pinchContainer, ClassId="full" };
 

@@ -20,7 +20,7 @@ namespace Telvitra.Views
             InitializeComponent();
 
 
-            if ( Device.RuntimePlatform == "iOS"  )
+            if ( Device.RuntimePlatform == Device.iOS  )
             {
                 CarouselPromo.HeightRequest = App.ScreenHeight - 80;
             }
@@ -34,9 +34,7 @@ namespace Telvitra.Views
             if (item == null)
                 return;
 
-            ItemDetailViewModel _model = new ItemDetailViewModel(item);
-
-            await Navigation.PushAsync(new PromoDetailPage(_model));
+            await Navigation.PushAsync(new PromoDetailPage(new ItemDetailViewModel(item)));
         }
 
 

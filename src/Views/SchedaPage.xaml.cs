@@ -132,13 +132,12 @@ namespace Telvitra.Views
 			foreach (var notification in notOpenNotifications)
 			{
 				var view = new NotificationView(notification);
-				var data = notification.ReceivedDate;
 				await Navigation.PushAsync(new NotificationPage(view));
 			}
 
 			if (notOpenNotifications.Count == 0)
 			{
-				if (Device.RuntimePlatform == "Android")
+				if (Device.RuntimePlatform == Device.Android)
 				{
 					if (DependencyService.Get<ICheckPowerManagment>().Check())
 					{

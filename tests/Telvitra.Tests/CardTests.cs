@@ -67,9 +67,9 @@ namespace Telvitra.Tests
             Assert.Contains("=== BuyListMainPage", Do("tap LISTE DELLA SPESA"));
             Do("back");
 
-            Do("tap Refresh");
+            Do("tap Exit");
             Assert.Contains("=== InfoPage", Do("answer no"));
-            Do("tap Refresh");
+            Do("tap Exit");
             Assert.Contains("=== LoginPage", Do("answer yes"));
             Assert.DoesNotContain("Fid-10001", CrossFirebasePushNotification.Current.Topics);
             Assert.Null(StoredUser().SchedaNumber);

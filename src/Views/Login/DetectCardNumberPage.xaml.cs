@@ -47,9 +47,9 @@ namespace Telvitra.Views.Login
             // being checked.
             scanView.IsScanning = false;
             ConnectionInfo info = new ConnectionInfo { CardNumber = "0", PhoneNumber = "0" };
-            using (RemoteConnectionMngr dbService = new RemoteConnectionMngr(info))
+            using (RemoteConnectionMngr connection = new RemoteConnectionMngr(info))
             {
-                var resultCheckCard = await dbService.CheckQRCardNumber(result.Text,result.BarcodeFormat.ToString());
+                var resultCheckCard = await connection.CheckQRCardNumber(result.Text,result.BarcodeFormat.ToString());
                 // Null means the server could not be reached.
                 if (resultCheckCard == null)
                 {
