@@ -27,9 +27,9 @@ namespace Telvitra
         /// Images are stored as Base64 strings in Preferences, keyed by file name, not as files on
         /// disk.
         /// </summary>
-        public static void SaveToDisk(string imageFileName, byte[] imageAsBase64String)
+        public static void SaveToDisk(string imageFileName, byte[] imageBytes)
         {
-            Preferences.Set(imageFileName, Convert.ToBase64String(imageAsBase64String));
+            Preferences.Set(imageFileName, Convert.ToBase64String(imageBytes));
         }
 
         public static bool Exist(string imageFileName)

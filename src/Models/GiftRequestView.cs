@@ -9,9 +9,9 @@ namespace Telvitra.Models
     {
         public GiftRequest Request { get; private set; }
 
-        public GiftRequestView(GiftRequest gift)
+        public GiftRequestView(GiftRequest request)
         {
-            Request = gift.Clone() as GiftRequest;
+            Request = request.Clone() as GiftRequest;
         }
 
         public string Title => "Richieste Regalo";

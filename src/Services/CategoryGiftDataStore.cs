@@ -24,9 +24,9 @@ namespace Telvitra.Services
         private void LoadCategoryGifts()
         {
             CategoryGifts.Clear();
-            foreach (var gift in UpdateDataThread.Instance.GiftCategories)
+            foreach (var category in UpdateDataThread.Instance.GiftCategories)
             {
-                CategoryGifts.Add(new GiftCategoryView(gift));
+                CategoryGifts.Add(new GiftCategoryView(category));
             }
         }
 

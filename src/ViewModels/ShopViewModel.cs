@@ -65,14 +65,14 @@ namespace Telvitra.ViewModels
 
                 // If no load has succeeded yet, loaded is null and the exception is caught below,
                 // leaving Items empty.
-                var e = loaded.FindAll(i => i.Shop.City.ToLower().IndexOf(filter) >= 0);
+                var matches = loaded.FindAll(i => i.Shop.City.ToLower().IndexOf(filter) >= 0);
 
-                foreach (var p in e)
+                foreach (var p in matches)
                 {
                     Items.Add(p);
                 }
 
-                Debug.WriteLine($"loadeditem: {e.ToString()}");
+                Debug.WriteLine($"loadeditem: {matches.ToString()}");
             }
             catch (Exception e)
             {
@@ -98,10 +98,10 @@ namespace Telvitra.ViewModels
             {
                 Title = "Caricamento...";
                 Items.Clear();
-                var e = await DataStore.GetItemsAsync(true);
+                var shops = await DataStore.GetItemsAsync(true);
                 // The cast assumes the store returns a List; another IEnumerable type would throw
                 // and be caught below.
-                loaded = (List<ShopView>)e;
+                loaded = (List<ShopView>)shops;
                 cursor = 0;
                 Title = TitlePage;
             }

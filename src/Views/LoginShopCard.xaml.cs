@@ -63,15 +63,15 @@ namespace Telvitra.Views
         /// Enabled buttons get the filled style and disabled ones the white style, so the look
         /// follows IsEnabled.
         /// </summary>
-        protected void SwitchColor(Button obj)
+        protected void SwitchColor(Button button)
         {
-            if (obj.IsEnabled)
+            if (button.IsEnabled)
             {
-                obj.Style = (Style)Application.Current.Resources["ButtonStyle"];
+                button.Style = (Style)Application.Current.Resources["ButtonStyle"];
             }
             else
             {
-                obj.Style = (Style)Application.Current.Resources["WhiteButtonStyle"];
+                button.Style = (Style)Application.Current.Resources["WhiteButtonStyle"];
             }
         }
 

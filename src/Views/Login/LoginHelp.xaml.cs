@@ -47,7 +47,7 @@ namespace Telvitra.Views.Login
                 // Awaited, so the composer opens only after this alert is dismissed.
                 await DisplayAlert("Attenzione", "Stai inviando un messaggio dalla tua email. Riceverai la risposta nella tua email.", "OK");
 
-                var list = new List<string>
+                var recipients = new List<string>
                 {
                     "info@helpdesk.example"
                 };
@@ -58,7 +58,7 @@ namespace Telvitra.Views.Login
                     {
                         Subject = "Richiesta di aiuto per l'utilizzo dell'app",
                         Body = $"Numero della scheda: {cardNumber.Text}\n\nCellulare o email usata durante la registrazione: {phone.Text}\n\nProblema riscontrato:\n{Description.Text}",
-                        To = list,
+                        To = recipients,
                     };
 
                     // Opens the device mail app prefilled; the user sends from there.

@@ -28,15 +28,15 @@ namespace Telvitra.Views.Login.Registration
             });
         }
 
-        protected void SwitchColor(Button obj)
+        protected void SwitchColor(Button button)
         {
-            if (obj.IsEnabled)
+            if (button.IsEnabled)
             {
-                obj.Style = (Style)Application.Current.Resources["ButtonStyle"];
+                button.Style = (Style)Application.Current.Resources["ButtonStyle"];
             }
             else
             {
-                obj.Style = (Style)Application.Current.Resources["WhiteButtonStyle"];
+                button.Style = (Style)Application.Current.Resources["WhiteButtonStyle"];
             }
         }
 

@@ -60,11 +60,11 @@ namespace Telvitra.Views.Login.Registration
 
         void searchResults_ItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
-            City e = args.SelectedItem as City;
+            City city = args.SelectedItem as City;
             // ItemSelected also fires with null when the selection is cleared.
-            if (e == null)
+            if (city == null)
                 return;
-            HandleSelected(e);
+            HandleSelected(city);
         }
 
         void HandleSelected(City item)

@@ -36,7 +36,7 @@ namespace Telvitra.Views.Login.Registration
             if (viewModel.Shops?.Count > 0)
                 return;
 
-            ActivityIndicator ai = new ActivityIndicator { Color = Color.Orange, IsRunning=true };
+            ActivityIndicator activityIndicator = new ActivityIndicator { Color = Color.Orange, IsRunning=true };
             using (var remote = new RemoteConnectionMngr(options))
             {
                
@@ -45,11 +45,11 @@ namespace Telvitra.Views.Login.Registration
                 // Any other response, or null, leaves Shops unchanged and the list stays empty.
                 if (result != null && result.ObjectName == "ShopResponse")
                 {
-                    var r = result as ShopResponse;
-                    viewModel.Shops = r.List;
+                    var shopResponse = result as ShopResponse;
+                    viewModel.Shops = shopResponse.List;
                 }
             }
-            ai.IsRunning = false;
+            activityIndicator.IsRunning = false;
         }
 
         private void bNextShop_Clicked(object sender, EventArgs e)
@@ -89,16 +89,16 @@ namespace Telvitra.Views.Login.Registration
             if (viewModel == null || viewModel.Shops == null)
                 return;
 
-            var f = viewModel.Shops.FindAll(x => x.Description.ToLower().Contains(toSearch) || x.City.ToLower().Contains(toSearch));
+            var matchingShops = viewModel.Shops.FindAll(x => x.Description.ToLower().Contains(toSearch) || x.City.ToLower().Contains(toSearch));
 
             var ShopInfoToSearch = new List<ShopInfo>();
-            foreach (var i in f)
+            foreach (var shop in matchingShops)
             {
-                ShopInfoToSearch.Add(i);
+                ShopInfoToSearch.Add(shop);
             }
             searchResults.ItemsSource = ShopInfoToSearch;
             // With exactly one match it is selected automatically, so the user need not tap it.
-            if (f.Count == 1)
+            if (matchingShops.Count == 1)
             {
                 searchResults.SelectedItem = ShopInfoToSearch[0];
                 HandleSelected(ShopInfoToSearch[0]);

@@ -79,14 +79,10 @@ namespace Telvitra.Views.Login.Registration
                 {
                     if (loginResp.Result)
                     {
-                        var phone = UserRequest.Cellulare;
-                        if (UserRequest.LoginWithEmail == 1)
-                            phone = UserRequest.Email;
-
                         //Salvataggio informazioni cliente
                         var user = new DBUser
                         {
-                            Cellulare = phone,
+                            Cellulare = phoneNumber,
                             BlackList = false,
                             AnnoNascita = UserRequest.Year,
                             Cognome = UserRequest.Nickname,
