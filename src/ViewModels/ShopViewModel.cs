@@ -44,9 +44,12 @@ namespace Telvitra.ViewModels
 
             // Items are compared by ToString, which for ShopView is the shop ID.
             if (e.Item.ToString() == Items[Items.Count - 1].ToString())
-                foreach (var p in loaded.FindAll(i => i.Shop.City.ToLower().IndexOf(filter) >= 0).Skip(Items.Count).Take(MaxReadElements))
+                foreach (var p in MatchingShops().Skip(Items.Count).Take(MaxReadElements))
                     Items.Add(p);
         }
+
+        // The saved shops whose city contains the current filter.
+        List<ShopView> MatchingShops() => loaded.FindAll(i => i.Shop.City.ToLower().IndexOf(filter) >= 0);
 
         /// <summary>
         /// Clears Items and refills them with every saved shop whose city contains the filter; an
@@ -65,7 +68,7 @@ namespace Telvitra.ViewModels
 
                 // If no load has succeeded yet, loaded is null and the exception is caught below,
                 // leaving Items empty.
-                var matches = loaded.FindAll(i => i.Shop.City.ToLower().IndexOf(filter) >= 0);
+                var matches = MatchingShops();
 
                 foreach (var p in matches)
                 {
