@@ -6,6 +6,9 @@ namespace Telvitra.Views
 {
     public class LoginAttempt
     {
+        // Shown by the login pages while the hour's lock lasts.
+        public const string LockedMessage = "Hai effettuato troppi tentativi. Riprova fra un'ora";
+
         public int LoginCount { get; set; }
 
         public DateTime FirstLogin { get; set; }

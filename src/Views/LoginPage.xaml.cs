@@ -40,7 +40,7 @@ namespace Telvitra.Views
             ErrorMessage.IsVisible = !canLogin || String.IsNullOrEmpty(token);
             if (!canLogin)
             {
-                ErrorMessage.Text = "Hai effettuato troppi tentativi. Riprova fra un'ora";
+                ErrorMessage.Text = LoginAttempt.LockedMessage;
             }
             return canLogin;
         }

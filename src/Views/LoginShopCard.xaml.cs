@@ -269,7 +269,7 @@ namespace Telvitra.Views
             if (!LoginAttempt.Instance.CheckLoginCount())
             {
                 ErrorMessage.IsVisible = true;
-                ErrorMessage.Text = "Hai effettuato troppi tentativi. Riprova fra un'ora";
+                ErrorMessage.Text = LoginAttempt.LockedMessage;
                 return;
             }
 
